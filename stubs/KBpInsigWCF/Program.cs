@@ -26,8 +26,8 @@ namespace KBpInsigWCF
 
         static void Main(string[] args)
         {
-            Abrir(int.Parse(args[0]));
-            Console.WriteLine("KBpInsigWCF escuchando en net.tcp://localhost:" + args[0] + "/KBpInsigWCF");
+            ServiceHost host = Abrir(int.Parse(args[0]));
+            Console.WriteLine("KBpInsigWCF escuchando en " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
     }
