@@ -362,8 +362,7 @@ namespace KBpInsigBD
             try
             {
                 object[] pDataIN2 = (object[])pDataIN;
-                int retorno = com.GenerarRMT(pDataIN2);
-                return retorno;
+                return com.GenerarRMT(pDataIN2);
             }
             catch (System.ServiceModel.FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message); 
