@@ -97,13 +97,9 @@ namespace KBpInsigBD
                 if (result == null) { return DBNull.Value; }
                 return result;
             }
-            catch (System.TimeoutException)
-            {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null) { return DBNull.Value; }
-                return result;
-            }
+            // A timeout may come after the server has already applied the delta, so it is not
+            // retried.
+            catch (System.TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
             catch (Exception e) { throw new COMException(e.GetType().FullName + e.Message); }
         }
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
@@ -425,19 +421,9 @@ namespace KBpInsigBD
 
                 return vR_Retorno;
             }
-            catch (System.TimeoutException)
-            {
-                InicializaServer();
-                object[] pDataIN1;
-                pDataIN1 = (object[])pDataIN;
-                object[] pDataOUT1;
-
-                int vR_Retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-
-                pDataOUT = pDataOUT1;
-
-                return vR_Retorno;
-            }
+            // A timeout may come after the server has already run the statement, so it is not
+            // retried.
+            catch (System.TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
             catch (Exception e) { throw new COMException(e.GetType().FullName + "  " + e.Message); }
            
         }

@@ -26,6 +26,11 @@ namespace KBpInsigBD.Tests
             puerto = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             host = KBpInsigWCF.Program.Abrir(puerto);
+            Conectar();
+        }
+
+        private void Conectar()
+        {
             kbp.Set_Appserver("net.tcp://localhost:" + puerto + "/", "KBpInsigWCF");
         }
 
@@ -135,12 +140,20 @@ namespace KBpInsigBD.Tests
             kbp.AS_ApplyUpdates("Reconexion", "a", 0, out errores, ref owner);
             ReiniciarServidor();
             Assert.Equal(new object[] { "a" }, kbp.AS_GetRecords("Reconexion", -1, out recsOut, 0, "", ref parametros, ref owner));
+            // En Mono el canal viejo da TimeoutException, que AS_ApplyUpdates y EjecutarSQL no
+            // reintentan: el servidor pudo haber aplicado ya la llamada. El cliente ingresa de nuevo.
             ReiniciarServidor();
-            Assert.Equal(DBNull.Value, kbp.AS_ApplyUpdates("Reconexion", "b", 0, out errores, ref owner));
+            COMException e = Assert.Throws<COMException>(() => kbp.AS_ApplyUpdates("Reconexion", "b", 0, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Conectar();
+            Ingresar();
             ReiniciarServidor();
-            Assert.Equal(0, kbp.EjecutarSQL(new object[] { "SELECT 1", "P", "BD", "" }, out dataOut, out error));
+            e = Assert.Throws<COMException>(() => kbp.EjecutarSQL(new object[] { "SELECT 1", "P", "BD", "" }, out dataOut, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Conectar();
+            Ingresar();
             ReiniciarServidor();
-            COMException e = Assert.Throws<COMException>(() => kbp.Generic(new object[] { 1 }, out dataOut));
+            e = Assert.Throws<COMException>(() => kbp.Generic(new object[] { 1 }, out dataOut));
             Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
         }
 
