@@ -47,8 +47,8 @@ namespace KBpInsigBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 0 on a communication failure or timeout, so that case does not
-            // raise here, and the later retry call meets its own failure instead.
+            // ProgramLogin also returns 1 on a communication failure or timeout, so that case
+            // raises here with the failure's text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -264,17 +264,17 @@ namespace KBpInsigBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // A transport failure is reported through p_txtError with a return of 0 rather
+                // A transport failure is reported through p_txtError with a return of 1 rather
                 // than as an exception, and p_data_out is set to the number 0 instead of an array.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e) { throw new COMException(e.Message); }
 
