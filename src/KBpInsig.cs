@@ -68,9 +68,9 @@ namespace KBpInsigBD
             // after a failure.
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call opens a new channel and replaces the old one without closing it. The
-            // contract requires a session, so server-side state such as the login belongs to this
-            // channel.
+            // Each call aborts the old channel, if any, and opens a new one. The contract requires
+            // a session, so server-side state such as the login belongs to this channel.
+            if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
             com = new ServiceWrapper<KBpInsigBD.ServiceReference.IKBpInsigWCF>(valueA, valueB).Channel;
         }
 
